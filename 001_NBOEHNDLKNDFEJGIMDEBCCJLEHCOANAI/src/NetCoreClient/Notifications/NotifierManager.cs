@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using NetCoreClient.Web;
+using NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL;
 
 namespace NetCoreClient.Notifications
 {
