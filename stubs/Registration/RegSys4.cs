@@ -72,6 +72,22 @@ namespace Ralbevel.Registration.RegSys4
         }
 
         /// <summary>
+        /// How many more runs of the feature the licences allow.
+        /// </summary>
+        public int GetFeatureRunsAvailable(string feature)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Registers the licence key; false when it is refused.
+        /// </summary>
+        public bool RegisterLicenseKey(string key)
+        {
+            return false;
+        }
+
+        /// <summary>
         /// Whether the licences the condition lists are all available.
         /// </summary>
         public bool EvaluateCondition(string condition)
