@@ -52,6 +52,8 @@ namespace PhotoMizer3
             AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Verbose, 0, "Start constructing MainWindow.");
 
             InitializeComponent();
+            foreach (var language in TranslationManager.Instance.Languages)
+                menuItemShowLanguage.Items.Add(new MenuItem { Header = language.NativeName, Uid = language.LCID.ToString() });
             // The F-key gestures in the menu are display text only, and this handler is what
             // carries them out.
             AddHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyDownEvent));
@@ -343,6 +345,16 @@ namespace PhotoMizer3
                     vm.ImagesViewModel.LoadFiles(loadedFiles);
                 }
             }
+        }
+
+        /// <summary>
+        ///     Converts the checked pictures or all of them, as the combo box says.
+        /// </summary>
+        private void buttonConvert_Click(object sender, RoutedEventArgs e)
+        {
+            var vm = (MainViewModel) DataContext;
+            var command = comboBoxConvertType.SelectedIndex == 0 ? vm.ImagesViewModel.SaveFilesCommand : vm.ImagesViewModel.SaveAllFilesCommand;
+            if (command.CanExecute(null)) command.Execute(null);
         }
 
         private void btnCutReset_Click(object sender, RoutedEventArgs e)

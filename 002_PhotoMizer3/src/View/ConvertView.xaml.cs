@@ -47,6 +47,23 @@ namespace PhotoMizer3.View
 
             }
         }
+        /// <summary>
+        /// Shows the chosen picture's details and its preview.
+        /// </summary>
+        private void listViewItems_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var vm = (ConvertViewModel)DataContext;
+            vm.SelectionChangedCommand.Execute(listViewItems);
+            vm.SelectCommand.Execute(listViewItems);
+        }
+
+        private void listBoxVideoFiles_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var vm = (ConvertViewModel)DataContext;
+            vm.SelectionChangedCommand.Execute(listBoxVideoFiles.SelectedItem);
+            vm.SelectCommand.Execute(listBoxVideoFiles);
+        }
+
         public void ResetModeSettings(bool split)
         {
             ImageContextView.ResetModeSettings(split);

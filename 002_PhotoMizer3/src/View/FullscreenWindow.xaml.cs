@@ -1,4 +1,3 @@
-using Ralbevel.ApplicationUtils.BindableControls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -9,7 +9,6 @@ using HDX4.ImageProcessor2.Interop;
 using Ralbevel.ApplicationUtils;
 using System.Windows.Media;
 using IP2ViewModel;
-using HDX4.MS5I.Interop;
 using PhotoMizer3.ViewModel;
 using PhotoMizer3.Utils;
 using System.Drawing;

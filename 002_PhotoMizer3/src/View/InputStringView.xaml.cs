@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using Ralbevel.Media.Imaging;
 using PhotoMizer3.ViewModel;
 using System.Windows.Controls;
 using PhotoMizer3.Utils;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Ralbevel.Media.Imaging;
 using PhotoMizer3.ViewModel;
 using PhotoMizer3.Utils;
 using System.ComponentModel;

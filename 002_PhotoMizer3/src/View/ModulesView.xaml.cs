@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using PhotoMizer3.Model;
 using PhotoMizer3.ViewModel;
 using System.Linq;
 using System.Security.RightsManagement;

@@ -7,7 +7,6 @@ using Ralbevel.ApplicationAssembly;
 using Ralbevel.Localization;
 using IP2ViewModel;
 using PhotoMizer3.Properties;
-using PhotoMizer3.VMData;
 
 namespace PhotoMizer3.ViewModel
 {

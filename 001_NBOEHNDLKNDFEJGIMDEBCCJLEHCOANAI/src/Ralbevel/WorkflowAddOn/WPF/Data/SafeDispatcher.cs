@@ -13,14 +13,15 @@ namespace Ralbevel.WorkflowAddOn.WPF.Data
 
         /// <summary>
         /// Runs the action on the UI thread and waits for it; called on the UI thread, it runs at
-        /// once.
+        /// once. The UI thread takes it at background priority, after input, layout and the
+        /// loading of windows that are being shown.
         /// </summary>
         public void Invoke(Action action)
         {
             if (dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(action, DispatcherPriority.Background);
         }
     }
 }
