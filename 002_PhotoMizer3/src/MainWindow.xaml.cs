@@ -249,6 +249,16 @@ namespace PhotoMizer3
                     .FirstOrDefault();
         }
 
+        private void menuItemShowSettings_Click(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel) DataContext).SettingsViewModel.IsVisible = true;
+        }
+
+        private void btnBack_Click(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel) DataContext).SettingsViewModel.IsVisible = false;
+        }
+
         private void menuItemShowUpdate_Click(object sender, RoutedEventArgs e)
         {
             appAssembly.ShowUpdateDialog();

@@ -1110,7 +1110,8 @@ namespace PhotoMizer3.View
         }
 
         /// <summary>
-        /// The center is converted to a top-left corner. Width and height replace the previous cut.
+        /// The center is converted to a top-left corner. The selection, already in original
+        /// pixels with the previous cut's offset added, replaces the previous cut.
         /// </summary>
         private void cutSelection_CropImage(object sender, double x, double y, double width, double height, double totalWidth, double totalHeight)
         {
@@ -1124,9 +1125,9 @@ namespace PhotoMizer3.View
                out orgX, out orgY, out orgWidth, out orgHeight);
             // Set cut properties
 
-            convertVM.MainVM.ConvertJobViewModel.CutX += (int)((orgX - orgWidth / 2));
+            convertVM.MainVM.ConvertJobViewModel.CutX = (int)((orgX - orgWidth / 2));
 
-            convertVM.MainVM.ConvertJobViewModel.CutY += (int)((orgY - orgHeight / 2));
+            convertVM.MainVM.ConvertJobViewModel.CutY = (int)((orgY - orgHeight / 2));
 
             convertVM.MainVM.ConvertJobViewModel.CutWidth = (int)orgWidth;
             convertVM.MainVM.ConvertJobViewModel.CutHeight = (int)orgHeight;

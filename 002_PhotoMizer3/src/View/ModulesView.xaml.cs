@@ -162,6 +162,33 @@ namespace PhotoMizer3.View
             }
         }
 
+        /// <summary>
+        /// The job turns counterclockwise by its angle, so left adds a quarter turn and right
+        /// takes one away.
+        /// </summary>
+        private void btnEditRotateLeft_Click(object sender, RoutedEventArgs e)
+        {
+            Rotate(90);
+        }
+
+        private void btnEditRotateRight_Click(object sender, RoutedEventArgs e)
+        {
+            Rotate(270);
+        }
+
+        private void Rotate(int angle)
+        {
+            ModulesViewModel vm = DataContext as ModulesViewModel;
+            vm.JobViewModel.RotateValue = (vm.JobViewModel.RotateValue + angle) % 360;
+            vm.IsRotateEnabled = true;
+        }
+
+        private void hyperlinkLicenses_Click(object sender, RoutedEventArgs e)
+        {
+            ModulesViewModel vm = DataContext as ModulesViewModel;
+            vm.ShowLicenseOverview();
+        }
+
         private void btnTiltShiftUndo_Click(object sender, RoutedEventArgs e)
         {
             ModulesViewModel vm = DataContext as ModulesViewModel;
