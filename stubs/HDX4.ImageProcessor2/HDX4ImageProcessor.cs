@@ -73,27 +73,33 @@ namespace HDX4.ImageProcessor2
 
     internal class StorageManager : IStorageManager
     {
+        /// <summary>
+        /// Reads the file's header and tags only; its pixels are not decoded.
+        /// </summary>
         public ImageFileMetadata ReadMetadata(string path)
         {
-            BitmapFrame frame = Decode(path);
-            ImageFileMetadata metadata = new ImageFileMetadata
+            using (FileStream stream = File.OpenRead(path))
             {
-                Width = (uint)frame.PixelWidth,
-                Height = (uint)frame.PixelHeight,
-                FileSize = (ulong)new FileInfo(path).Length
-            };
-            BitmapMetadata tags = frame.Metadata as BitmapMetadata;
-            if (tags != null)
-            {
-                DateTime taken;
-                if (DateTime.TryParse(tags.DateTaken, CultureInfo.CurrentCulture, DateTimeStyles.None, out taken))
-                    metadata.DateTaken = taken;
-                metadata.Camera = tags.CameraModel ?? tags.CameraManufacturer;
-                string gps = tags.Format == "jpg" ? "/app1/ifd/gps/" : "/ifd/gps/";
-                metadata.Latitude = ReadCoordinate(tags, gps + "{ushort=2}", gps + "{ushort=1}", "S");
-                metadata.Longitude = ReadCoordinate(tags, gps + "{ushort=4}", gps + "{ushort=3}", "W");
+                BitmapFrame frame = BitmapDecoder.Create(stream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0];
+                ImageFileMetadata metadata = new ImageFileMetadata
+                {
+                    Width = (uint)frame.PixelWidth,
+                    Height = (uint)frame.PixelHeight,
+                    FileSize = (ulong)stream.Length
+                };
+                BitmapMetadata tags = frame.Metadata as BitmapMetadata;
+                if (tags != null)
+                {
+                    DateTime taken;
+                    if (DateTime.TryParse(tags.DateTaken, CultureInfo.CurrentCulture, DateTimeStyles.None, out taken))
+                        metadata.DateTaken = taken;
+                    metadata.Camera = tags.CameraModel ?? tags.CameraManufacturer;
+                    string gps = tags.Format == "jpg" ? "/app1/ifd/gps/" : "/ifd/gps/";
+                    metadata.Latitude = ReadCoordinate(tags, gps + "{ushort=2}", gps + "{ushort=1}", "S");
+                    metadata.Longitude = ReadCoordinate(tags, gps + "{ushort=4}", gps + "{ushort=3}", "W");
+                }
+                return metadata;
             }
-            return metadata;
         }
 
         public BitmapSource LoadThumbnail(string path, uint size)
