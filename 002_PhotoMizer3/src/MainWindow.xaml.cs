@@ -128,6 +128,7 @@ namespace PhotoMizer3
             if (attr != null) programVersion = App.ConvertVersionNumber(attr.Version);
 
             var usePublicVersion = true;
+            UpdateVisibility = usePublicVersion ? Visibility.Visible : Visibility.Collapsed;
 
             wrapper.Initialize(Program.Photastic, programVersion,
                 TranslationManager.Instance.CurrentLanguage.Name, Application.Current, usePublicVersion);
@@ -145,6 +146,7 @@ namespace PhotoMizer3
             // open initial files
 
             var viewModel = (MainViewModel) DataContext;
+            viewModel.SettingsViewModel.MessagesVisibility = viewModel.SettingsViewModel.AutomaticUpdateVisibility = UpdateVisibility;
             // The flag is raised only around InitDefaultValues and the maximize step and lowered
             // at the end. Any call moved between the two lines runs with it set.
             viewModel.ModulesViewModel.SkipLicenseDialog = true;
@@ -460,7 +462,10 @@ namespace PhotoMizer3
                 else if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.E))
                     btnWebcam_Click(this, e);
                 else if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.S))
-                    vm.ImagesViewModel.SaveFileCommand.Execute(null);
+                {
+                    if (vm.ImagesViewModel.SaveFileCommand.CanExecute(null))
+                        vm.ImagesViewModel.SaveFileCommand.Execute(null);
+                }
                 else if (Keyboard.IsKeyDown(Key.Space))
                 {
                     if (!vm.ConvertViewModel.IsOriginalScrollVisible)

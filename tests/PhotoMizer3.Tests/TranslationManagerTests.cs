@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IP2ViewModel;
 using Ralbevel.Localization;
 using Xunit;
 
@@ -28,6 +29,25 @@ namespace PhotoMizer3.Tests
             finally
             {
                 manager.LanguageChanged -= count;
+                manager.CurrentLanguage = before;
+            }
+        }
+
+        [Fact]
+        public void EffectNames_FollowTheLanguage()
+        {
+            var before = manager.CurrentLanguage;
+            var effect = IP2EffectsViewModel.GetEffects(IP2EffectsViewModel.IP2EFFECTGROUP.BLACKWHITE)[0];
+            var raised = new List<string>();
+            effect.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+            try
+            {
+                manager.CurrentLanguage = manager.Languages.Single(language => language.Name == "de-DE");
+                Assert.Contains("EffectName", raised);
+                Assert.Equal("Schwarzweiß", effect.EffectName);
+            }
+            finally
+            {
                 manager.CurrentLanguage = before;
             }
         }

@@ -43,6 +43,7 @@ namespace IP2ViewModel
         public IP2EffectsViewModel(IP2EFFECT effect)
         {
             Effect = effect;
+            TranslationManager.Instance.LanguageChanged += (sender, e) => OnPropertyChanged("EffectName");
         }
 
         /// <summary>

@@ -48,20 +48,23 @@ namespace PhotoMizer3.View
             }
         }
         /// <summary>
-        /// Shows the chosen picture's details and its preview.
+        /// Shows the chosen picture's details and its preview. Both lists' selection follows the
+        /// current picture, so a selection that is already the current picture loads nothing.
         /// </summary>
         private void listViewItems_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var vm = (ConvertViewModel)DataContext;
             vm.SelectionChangedCommand.Execute(listViewItems);
-            vm.SelectCommand.Execute(listViewItems);
+            if (listViewItems.SelectedItem != vm.ImagesViewModel.CurrentImage)
+                vm.SelectCommand.Execute(listViewItems);
         }
 
         private void listBoxVideoFiles_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var vm = (ConvertViewModel)DataContext;
             vm.SelectionChangedCommand.Execute(listBoxVideoFiles.SelectedItem);
-            vm.SelectCommand.Execute(listBoxVideoFiles);
+            if (listBoxVideoFiles.SelectedItem != vm.ImagesViewModel.CurrentImage)
+                vm.SelectCommand.Execute(listBoxVideoFiles);
         }
 
         public void ResetModeSettings(bool split)

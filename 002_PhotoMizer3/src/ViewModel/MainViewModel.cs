@@ -580,7 +580,6 @@ namespace PhotoMizer3.ViewModel
 
         private void ImagesViewModel_OnLoadingSucceeded(object sender, IP2ImageViewModel imageViewModel, string path)
         {
-            ShowBusy();
             if (imageViewModel == ImagesViewModel.CurrentImage)
             {
                 ConvertJobViewModel.RefreshCurrent();
@@ -590,26 +589,19 @@ namespace PhotoMizer3.ViewModel
 
         private void ImagesViewModel_OnTransformationSucceeded(object sender, IP2ImageViewModel imageViewModel, string path)
         {
-            ShowBusy();
             mainWindow.ConvertView.ResetZoomScale(false, ConvertJobViewModel.IsResizeEnabled);
         }
 
+        /// <summary>
+        /// The progress and cancel events are raised without a null check, so they need a
+        /// handler; nothing follows them here.
+        /// </summary>
         private void ImagesViewModel_OnOperationProgressed(object sender, IP2ImageViewModel imageViewModel, float progress)
         {
-            ShowBusy();
         }
 
         private void ImagesViewModel_OnOperationEnded(object sender, IP2ImageViewModel imageViewModel, string path)
         {
-            ShowBusy();
-        }
-
-        /// <summary>
-        /// The mouse shows the wait cursor while a picture is loaded, rendered or saved.
-        /// </summary>
-        private void ShowBusy()
-        {
-            Mouse.OverrideCursor = ImagesViewModel.IsSingleProcessing ? Cursors.Wait : null;
         }
 
         #endregion
@@ -659,7 +651,6 @@ namespace PhotoMizer3.ViewModel
 
         private void ImagesViewModel_OnSaveSucceeded(object sender, IP2ImageViewModel imageViewModel, string path)
         {
-            ShowBusy();
             SettingsViewModel.CountExecutedPhotoJobs += 1;
         }
 
@@ -766,7 +757,6 @@ namespace PhotoMizer3.ViewModel
 
         private void ImagesViewModel_OnError(object sender, IP2ErrorInformation error, SafeDispatcher dispatcher)
         {
-            ShowBusy();
             string message = error.imageViewModel == null
                 ? string.Format(TranslationManager.Instance.GetString("IDS_MSG_E1_ERROR"), error.ex.Message)
                 : string.Format(TranslationManager.Instance.GetString("IDS_MSG_E2_PICTURE_FAILED"), error.imageViewModel.FileName, error.ex.Message);

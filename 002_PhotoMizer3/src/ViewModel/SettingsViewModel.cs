@@ -175,9 +175,11 @@ namespace PhotoMizer3.ViewModel
                     MainVM.ImagesViewModel.TargetFileFormat = HDX4.ImageProcessor2.Interop.ImageFileFormat.Jpeg_xr;
                 }
 
-                // The index is saved after the images view model is updated; IsJpegFormatSelected
-                // and SelectedQuality are raised because both depend on it.
+                // The index is saved after the images view model is updated, and the compression
+                // ratio follows the new format's quality; IsJpegFormatSelected and SelectedQuality
+                // are raised because both depend on it.
                 Properties.Settings.Default.SettingsOutputFormat = value;
+                MainVM.ImagesViewModel.CompressionRatio = (float)((float)SelectedQuality / 100.0);
                 OnPropertyChanged("SelectedOutputFormatIndex");
                 OnPropertyChanged("IsJpegFormatSelected");
                 OnPropertyChanged("SelectedQuality");
@@ -460,7 +462,7 @@ namespace PhotoMizer3.ViewModel
         {
             get
             {
-                return Properties.Settings.Default.InstallDate.ToString("d", Ralbevel.Localization.TranslationManager.Instance.CurrentLanguage);
+                return InstallDate.ToString("d", Ralbevel.Localization.TranslationManager.Instance.CurrentLanguage);
             }
             // Assignments are ignored; the text always comes from the stored InstallDate.
             set
