@@ -76,7 +76,7 @@ namespace IP2ViewModel
             // alternation group. The group is inserted into a pattern unescaped, so entries must
             // stay plain letters and digits.
             OpenFileFilterDirectory = @"(bmp|dib|ico|jpg|jpeg|jpe|jfif|png|gif|tiff|tif|jxr|hdp|wdp|raw|orf|3fr|raf|nrw|dng|arw|nef|x3f|srw|pef|rw2|mrw|mdc|mef|cr2|dcr|erf|crw|mos|sr2)";
-            SaveFileFilter = "Bitmap|*.bmp|JPEG|*.jpg|PNG|*.png|GIF|*.gif|TIFF|*.tiff|JPEG XR|*.jxr|";
+            SaveFileFilter = "Bitmap|*.bmp|JPEG|*.jpg|PNG|*.png|GIF|*.gif|TIFF|*.tiff|JPEG XR|*.jxr";
             // File dialogs count filter entries from 1.
             SaveFileFilterIndex = 1;
 
@@ -386,7 +386,7 @@ namespace IP2ViewModel
                 // are released, so the previously selected image does not keep them loaded.
                 if (_currentImage != null )
                 {
-                    if (!ReferenceEquals(_current_operation, value))
+                    if (!ReferenceEquals(_currentImage, value))
                     {
                         _currentImage.Bitmap = null;
                         _currentImage.Frame = null;

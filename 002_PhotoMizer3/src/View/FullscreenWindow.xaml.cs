@@ -22,11 +22,17 @@ namespace PhotoMizer3.View
 		}
 
         /// <summary>
-        /// Undoes the hiding of the main window done when fullscreen was opened.
+        /// Undoes the hiding of the main window done when fullscreen was opened, and a preview
+        /// toggle still held with space.
         /// </summary>
         private void Window_Closed(object sender, System.EventArgs e)
         {
             ((MainWindow)Application.Current.MainWindow).Visibility = Visibility.Visible;
+            if (bToggled)
+            {
+                bToggled = false;
+                ((MainViewModel)Application.Current.MainWindow.DataContext).ConvertViewModel.TogglePreviewCommand.Execute(null);
+            }
         }
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -774,29 +774,29 @@ namespace PhotoMizer3.View
 
 
                     Point realScreenPixel = cutRectangle.PointToScreen(new Point(0, 0));
-                    Point realScreenPixelRightBottom = cutRectangle.PointToScreen(new Point(cutRectangle.ActualWidth, cutRectangle.ActualWidth));
+                    Point realScreenPixelRightBottom = cutRectangle.PointToScreen(new Point(cutRectangle.ActualWidth, cutRectangle.ActualHeight));
                     Point realScreenPixelSum = new Point(realScreenPixel.X + realScreenPixelRightBottom.X, realScreenPixel.Y + realScreenPixelRightBottom.Y);
                     Point renderPixel = previewImage.PointToScreen(new Point(0, 0));
                     Point renderPixelRightBottom = previewImage.PointToScreen
-                        (new Point(previewImage.ActualWidth, previewImage.ActualWidth));
-                    Point renderPixelSum = new Point(renderPixel.X + renderPixelRightBottom.X, renderPixel.Y + renderPixelRightBottom.Y);
+                        (new Point(previewImage.ActualWidth, previewImage.ActualHeight));
+                    Point renderPixelSize = new Point(renderPixelRightBottom.X - renderPixel.X, renderPixelRightBottom.Y - renderPixel.Y);
 
-                    double realScreenPixelX = 100.0 * realScreenPixel.X / renderPixelSum.X;
-                    double realScreenPixelY = 100.0 * realScreenPixel.Y / renderPixelSum.Y;
-                    double realScreenPixelRightBottomX = 100.0 * realScreenPixelRightBottom.X / renderPixelSum.X;
-                    double realScreenPixelRightBottomY = 100.0 * realScreenPixelRightBottom.Y / renderPixelSum.Y;
+                    double realScreenPixelX = 100.0 * (realScreenPixel.X - renderPixel.X) / renderPixelSize.X;
+                    double realScreenPixelY = 100.0 * (realScreenPixel.Y - renderPixel.Y) / renderPixelSize.Y;
+                    double realScreenPixelRightBottomX = 100.0 * (realScreenPixelRightBottom.X - renderPixel.X) / renderPixelSize.X;
+                    double realScreenPixelRightBottomY = 100.0 * (realScreenPixelRightBottom.Y - renderPixel.Y) / renderPixelSize.Y;
 
                     uint imgWidth;
                     uint imgHeight;
 
 
-                    imgWidth = uint.Parse(MainViewModel.MainVM.ConvertViewModel.ImagesViewModel.CurrentImage.MetaHeight.ToString());
-                    imgHeight = uint.Parse(MainViewModel.MainVM.ConvertViewModel.ImagesViewModel.CurrentImage.MetaWidth.ToString());
+                    imgWidth = uint.Parse(MainViewModel.MainVM.ConvertViewModel.ImagesViewModel.CurrentImage.MetaWidth.ToString());
+                    imgHeight = uint.Parse(MainViewModel.MainVM.ConvertViewModel.ImagesViewModel.CurrentImage.MetaHeight.ToString());
 
-                    double realImagePixelX = realScreenPixelX * imgHeight / 100;
+                    double realImagePixelX = realScreenPixelX * imgWidth / 100;
                     double realImagePixelY = realScreenPixelY * imgHeight / 100;
-                    double realImagePixelRightX = realScreenPixelRightBottomX * imgHeight / 100;
-                    double realImagePixelRightY = realScreenPixelRightBottomY * imgWidth / 100;
+                    double realImagePixelRightX = realScreenPixelRightBottomX * imgWidth / 100;
+                    double realImagePixelRightY = realScreenPixelRightBottomY * imgHeight / 100;
 
                     MainViewModel.MainVM.ConvertJobViewModel.Cut((int)realImagePixelX, (int)realImagePixelY, (int)realImagePixelRightX, (int)realImagePixelRightY);
 
@@ -915,11 +915,11 @@ namespace PhotoMizer3.View
             int resulingImageWidth;
             int resulingImageHeight;
 
-            // Uses the non-short-circuit | operator, so both sides are always evaluated. At 90 or
-            // 270 the result is the original with width and height swapped, so the cut or meta
-            // sizes are swapped to match.
+            // Uses the non-short-circuit | operator, so both sides are always evaluated. With
+            // rotation on at 90 or 270 the result is the original with width and height swapped,
+            // so the cut or meta sizes are swapped to match.
             if (convertVM.MainVM.ConvertJobViewModel.RotateValue == 0 |
-                (convertVM.MainVM.ConvertJobViewModel.RotateIsEnabled && convertVM.MainVM.ConvertJobViewModel.RotateValue == 180))
+                (!convertVM.MainVM.ConvertJobViewModel.RotateIsEnabled || convertVM.MainVM.ConvertJobViewModel.RotateValue == 180))
             {
                 if (convertVM.MainVM.ConvertJobViewModel.CutIsEnabled)
                 {

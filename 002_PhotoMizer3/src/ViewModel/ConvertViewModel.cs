@@ -398,9 +398,11 @@ namespace PhotoMizer3.ViewModel
                 // Check if thumbnail available and initiate Background Thumbnail extraction
                 if (imageViewModel.Thumbnail == null)
                 {
-                    // The handler adds one more subscription each time a selected image has no
-                    // thumbnail. It reads the selection when extraction finishes, not the image
-                    // passed here.
+                    // The previous image's thumbnail is cleared until extraction succeeds. The
+                    // handler is subscribed once; it reads the selection when extraction
+                    // finishes, not the image passed here.
+                    CurrentThumbnail = null;
+                    MainVM.ImagesViewModel.OnThumbnailInBackgroundExtractionSucceeded -= ImagesViewModel_OnThumbnailInBackgroundExtractionSucceeded;
                     MainVM.ImagesViewModel.OnThumbnailInBackgroundExtractionSucceeded += ImagesViewModel_OnThumbnailInBackgroundExtractionSucceeded;
                     MainVM.ImagesViewModel.LoadThumbnailsInBackground(new List<IP2ViewModel.IP2ImageViewModel>() { imageViewModel });
                 }
@@ -657,7 +659,7 @@ namespace PhotoMizer3.ViewModel
 
             // For an unhandled parameter type args stays empty, and Explorer starts without
             // arguments.
-            Process folderProcess = Process.Start("explorer.exe", args);
+            using (Process folderProcess = Process.Start("explorer.exe", args)) { }
         }
 
         private ICommand _editCommand;
@@ -1080,14 +1082,14 @@ namespace PhotoMizer3.ViewModel
             }
         }
         /// <summary>
-        /// The map opens only when both coordinates are greater than zero. Zero is the "no
-        /// location" marker set when details are filled.
+        /// The map opens unless both coordinates are zero, the "no location" marker set when
+        /// details are filled. South and west are negative.
         /// </summary>
         private void ExecuteOpenGeoCommand(object parameter)
         {
             try
             {
-                if (_currentGeoLatitude > 0 && _currentGeoLongitude > 0)
+                if (_currentGeoLatitude != 0 || _currentGeoLongitude != 0)
                 {
                     string currentGeoLatitude = _currentGeoLatitude.ToString();
                     // ToString uses the current culture, which may write a comma as the decimal
