@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN;
 
 namespace Ralbevel.Commandline
 {
@@ -10,11 +9,11 @@ namespace Ralbevel.Commandline
 	/// </summary>
 	internal class Parameter
 	{
-		public Parameter(IList<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ> tokens, int index)
+		public Parameter(IList<Token> tokens, int index)
 		{
 			Index = index;
 			StringBuilder text = new StringBuilder();
-			foreach (KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token in tokens)
+			foreach (Token token in tokens)
 			{
 				if (Name == null && token.IsSeparator())
 				{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN;
 
 namespace Ralbevel.Commandline
 {
@@ -24,7 +23,7 @@ namespace Ralbevel.Commandline
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private IEnumerable<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ> GetTokens()
+		private IEnumerable<Token> GetTokens()
 		{
 			CharEnumerator characters = text.GetEnumerator();
 			// Empty or all-whitespace text yields no tokens, so GetParameters returns nothing.
@@ -32,14 +31,14 @@ namespace Ralbevel.Commandline
 			{
 				yield break;
 			}
-			KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ previous = null;
+			Token previous = null;
 			char value = characters.Current;
 			while (characters.MoveNext())
 			{
-				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ following = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(characters.Current, separator, null);
-				KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(value, separator, null);
-				token.KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(previous);
-				token.NABMCCAKOBGNOFDOAPJFKFIBIAIBPIDEGPBF(following);
+				Token following = new Token(characters.Current, separator, null);
+				Token token = new Token(value, separator, null);
+				token.SetPrevious(previous);
+				token.SetFollowing(following);
 				yield return token;
 				previous = token;
 				// The next token is built from this lookahead character, so each character is read
@@ -47,29 +46,29 @@ namespace Ralbevel.Commandline
 				value = following.Value;
 			}
 			// The final character has no lookahead, so its following link is null.
-			KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ last = new KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(value, separator, null);
-			last.KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(previous);
-			last.NABMCCAKOBGNOFDOAPJFKFIBIAIBPIDEGPBF(null);
+			Token last = new Token(value, separator, null);
+			last.SetPrevious(previous);
+			last.SetFollowing(null);
 			yield return last;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public IEnumerable<Parameter> GetParameters()
 		{
-			List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ> current = new List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ>();
+			List<Token> current = new List<Token>();
 			int index = 0;
-			foreach (KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ token in GetTokens())
+			foreach (Token token in GetTokens())
 			{
-				if (!token.DIDNPHNMHGJJBLOKAFJEIOIKJMBEKPDGOHLC() && !token.GFPDGPIPLKLEJHANBONPOAFKNNNHIJFIPNNF())
+				if (!token.IsQuote() && !token.IsWhiteSpace())
 				{
 					current.Add(token);
 				}
-				if (token.HBKJFHFELGHCPGEOPLECOEGPDNAJLFPHPMKG() && current.Any())
+				if (token.EndsParameter() && current.Any())
 				{
 					yield return new Parameter(current, index);
 					// A new list is started rather than clearing, because the yielded Parameter
 					// was handed this list instance.
-					current = new List<KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ>();
+					current = new List<Token>();
 					index = checked(index + 1);
 				}
 			}

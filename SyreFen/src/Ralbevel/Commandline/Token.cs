@@ -1,19 +1,19 @@
 using System.Runtime.CompilerServices;
 
-namespace GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN
+namespace Ralbevel.Commandline
 {
 	/// <summary>
 	/// One character of a command line, linked to the characters before and after it. White space
 	/// outside double quotes separates parameters, and the quotes themselves are not part of a
 	/// parameter.
 	/// </summary>
-	internal class KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ
+	internal class Token
 	{
 		private const char Quote = '"';
 
 		private readonly char separator;
 
-		private KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ previous;
+		private Token previous;
 
 		/// <summary>
 		/// True between an opening quote and its closing quote.
@@ -21,30 +21,30 @@ namespace GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN
 		private bool quoted;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ(char value, char separator, KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ previous)
+		public Token(char value, char separator, Token previous)
 		{
 			Value = value;
 			this.separator = separator;
-			KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(previous);
+			SetPrevious(previous);
 		}
 
 		public char Value { get; }
 
-		public KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ Following { get; private set; }
+		public Token Following { get; private set; }
 
 		/// <summary>
 		/// Links the previous character. A character is quoted when the previous one is quoted and
 		/// is no quote, or is an opening quote itself.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void KENOFLACMIMNNNIDFFIEIOIHLLIKNAPOHPBJ(KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ previous)
+		public void SetPrevious(Token previous)
 		{
 			this.previous = previous;
-			quoted = previous != null && (previous.quoted != previous.DIDNPHNMHGJJBLOKAFJEIOIKJMBEKPDGOHLC());
+			quoted = previous != null && (previous.quoted != previous.IsQuote());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void NABMCCAKOBGNOFDOAPJFKFIBIAIBPIDEGPBF(KIIGPADPFHMHOIIFGPFKKNMLAJGHCCEAHFKJ following)
+		public void SetFollowing(Token following)
 		{
 			Following = following;
 		}
@@ -53,7 +53,7 @@ namespace GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN
 		/// A double quote opens or closes a quoted part and is dropped.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool DIDNPHNMHGJJBLOKAFJEIOIKJMBEKPDGOHLC()
+		public bool IsQuote()
 		{
 			return Value == Quote;
 		}
@@ -62,7 +62,7 @@ namespace GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN
 		/// White space outside quotes separates parameters and is dropped.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool GFPDGPIPLKLEJHANBONPOAFKNNNHIJFIPNNF()
+		public bool IsWhiteSpace()
 		{
 			return char.IsWhiteSpace(Value) && !quoted;
 		}
@@ -71,9 +71,9 @@ namespace GNFGIAGAMEAADOFBCMAEFDLCKOGMFCKAJMEN
 		/// The separating white space closes the parameter before it.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public bool HBKJFHFELGHCPGEOPLECOEGPDNAJLFPHPMKG()
+		public bool EndsParameter()
 		{
-			return GFPDGPIPLKLEJHANBONPOAFKNNNHIJFIPNNF();
+			return IsWhiteSpace();
 		}
 
 		/// <summary>
