@@ -33,7 +33,7 @@ internal static class GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN
     }
 }
 
-namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
+namespace SyreFen.Views
 {
     internal partial class KMIGBPLGJHAPFFOJNECCKPKDAFKMDJFCFDOH
     {
@@ -43,7 +43,7 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
         }
     }
 
-    internal partial class OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME
+    internal partial class SplashWindow
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(object instance)

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using NetCoreClient.Web;
-using NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL;
+using SyreFen.Views;
 
 namespace NetCoreClient.Notifications
 {
@@ -236,8 +236,8 @@ namespace NetCoreClient.Notifications
             {
                 if (StartsWith(text, GetString(672)) || StartsWith(text, GetString(11264)))
                 {
-                    OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME notification = new OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME();
-                    notification.IBNNEFJAHDINLMDHGLKMLDOOAOJGBIDNEHAN(text);
+                    SplashWindow notification = new SplashWindow();
+                    notification.ShowSplash(text);
                 }
                 else
                 {

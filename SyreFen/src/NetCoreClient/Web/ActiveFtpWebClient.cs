@@ -29,7 +29,7 @@ namespace NetCoreClient.Web
 		public ActiveFtpWebClient()
 		{
 			InitializeRuntime();
-			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)this);
+			AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

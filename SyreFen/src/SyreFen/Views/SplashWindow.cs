@@ -12,26 +12,26 @@ using System.Diagnostics;
 using Ralbevel.ApplicationUtils;
 using System.Windows.Navigation;
 
-namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
+namespace SyreFen.Views
 {
   /// <summary>
   /// Displays a HTML splashscreen to the user
   /// </summary>
-  internal partial class OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME : Window
+  internal partial class SplashWindow : Window
   {
-    Object splashId;
-    Object checkBoxText;
-    Object buttonText;
+    string splashId;
+    string checkBoxText;
+    string buttonText;
     // The web browser control used to show the HTML splash screen
-    Object browser;
-    Object grid;
-    Object checkBox;
-    Object button;
+    WebBrowser browser;
+    Grid grid;
+    CheckBox checkBox;
+    Button button;
 
     /// <summary>
     /// Default constructor
     /// </summary>
-    public OJENKIFBMKKEEBIAPAPKFHNOCHGIPONJMGME()
+    public SplashWindow()
     {
       JGHHLPOEPGKIEHFGGBENOCLKFFPKDCCLNLGO.DGKPAOFAHGPANBKCELJHMGDBPFIKHLIACGPJ.BGFDDGBFGNPHPAOAOOAPAABMPBCPOONJFMAP();
       AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
@@ -40,19 +40,19 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     /// <summary>
     /// Starts the display of the HTML splash screen
     /// </summary>
-    /// <param name="c">The path to the HTML file or a URL</param>
+    /// <param name="path">The path to the HTML file or a URL</param>
     /// <returns>The result of the dialog, false if the splash screen was not shown</returns>
-    public bool? IBNNEFJAHDINLMDHGLKMLDOOAOJGBIDNEHAN(string c)
+    public bool? ShowSplash(string path)
     {
       // The captured id becomes the key under which "don't show again" is stored. Without a match
       // splashId stays null, the registry check is skipped and the page is always shown.
-      Match idMatch = Regex.Match(c, GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18396));
+      Match idMatch = Regex.Match(path, GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18396));
       if (idMatch.Success)
       {
         splashId = idMatch.Groups[1].Value;
         // A page whose id was stored earlier is closed before any download or layout. The result
         // is false, just as when the page could not be loaded.
-        if (AppHelper.Instance.ExistsInRegistryMultiString(GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428), GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448), (String) splashId))
+        if (AppHelper.Instance.ExistsInRegistryMultiString(GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428), GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448), splashId))
         {
           Close();
           return false;
@@ -60,11 +60,11 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
       }
       // DownloadHtml never throws. Any failure comes back as an empty string, so this one check
       // covers both an empty page and an unreachable one.
-      string html = DownloadHtml(c);
+      string html = DownloadHtml(path);
       if (String.IsNullOrEmpty(html))
       {
         Close();
-        Trace.WriteLine(String.Format(GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18466), c), GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18500));
+        Trace.WriteLine(String.Format(GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18466), path), GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18500));
         return false;
       }
       html = Regex.Replace(html, GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18556), "");
@@ -200,7 +200,7 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
       // With no button and no window frame, the user could only close the window from the page,
       // because Alt+F4 is blocked in OnKeyDown. Such a page must contain one of the close links
       // that OnNavigating reacts to, or it is not shown at all.
-      if (String.IsNullOrEmpty((String)buttonText) && WindowStyle == WindowStyle.None)
+      if (String.IsNullOrEmpty(buttonText) && WindowStyle == WindowStyle.None)
       {
         if (html.Contains( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(19352))||html.Contains( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(19368)))
         {
@@ -216,11 +216,11 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
       // The Navigating handler is attached before NavigateToString so that every later link click
       // in the page passes through OnNavigating.
       browser = new WebBrowser();
-      ((WebBrowser)browser).Navigating += OnNavigating;
-      ((WebBrowser)browser).NavigateToString(html);
+      browser.Navigating += OnNavigating;
+      browser.NavigateToString(html);
       // The grid is built only when a checkbox or button is needed. Otherwise the browser fills
       // the window alone, and any background meta value is not used.
-      if (!String.IsNullOrEmpty((String)checkBoxText) || !String.IsNullOrEmpty((String)buttonText))
+      if (!String.IsNullOrEmpty(checkBoxText) || !String.IsNullOrEmpty(buttonText))
       {
         grid = new Grid();
         // Only a background value with this prefix is handed to BrushConverter. Other values are
@@ -229,44 +229,44 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
         && background.StartsWith(GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(19518)))
         {
           BrushConverter brushConverter = new BrushConverter();
-          ((Panel)grid).Background = (Brush) brushConverter.ConvertFrom(background);
+          grid.Background = (Brush) brushConverter.ConvertFrom(background);
         }
        RowDefinition contentRow = new RowDefinition();
        // Row 0 takes all remaining space for the page, and row 1 is sized to the button and
        // checkbox.
        contentRow.Height = new GridLength(1, GridUnitType.Star);
-        Grid.SetRow(browser as WebBrowser, 0);
-        ((Grid)grid).RowDefinitions.Add(contentRow);
+        Grid.SetRow(browser, 0);
+        grid.RowDefinitions.Add(contentRow);
 
         RowDefinition buttonRow = new RowDefinition();
         buttonRow.Height = new GridLength(1, GridUnitType.Auto);
-        ((Grid)grid).RowDefinitions.Add(buttonRow);
+        grid.RowDefinitions.Add(buttonRow);
 
-        if (!String.IsNullOrEmpty((String)buttonText))
+        if (!String.IsNullOrEmpty(buttonText))
         {
           button = new Button();
-          ((ContentControl)button).Content = buttonText;
-          ((FrameworkElement)button).MinWidth = 50;
-          ((FrameworkElement)button).Margin = new Thickness(8,5,8,5);
-          ((FrameworkElement)button).VerticalAlignment = VerticalAlignment.Center;
-          ((FrameworkElement)button).HorizontalAlignment = HorizontalAlignment.Right;
-          ((ButtonBase)button).Click += OnButtonClick;
+          button.Content = buttonText;
+          button.MinWidth = 50;
+          button.Margin = new Thickness(8,5,8,5);
+          button.VerticalAlignment = VerticalAlignment.Center;
+          button.HorizontalAlignment = HorizontalAlignment.Right;
+          button.Click += OnButtonClick;
           // The button and the checkbox share row 1, kept apart by their right and left alignment.
-          Grid.SetRow((UIElement) button, 1);
-          ((Grid)grid).Children.Add((UIElement) button);
+          Grid.SetRow(button, 1);
+          grid.Children.Add(button);
         }
 
-        if (!String.IsNullOrEmpty((String)checkBoxText))
+        if (!String.IsNullOrEmpty(checkBoxText))
         {
           checkBox = new CheckBox();
-          ((ContentControl)checkBox).Content = checkBoxText;
-          ((FrameworkElement)checkBox).Margin = new Thickness(8,5,8,5);
-          ((FrameworkElement)checkBox).VerticalAlignment = VerticalAlignment.Center;
-          ((FrameworkElement)checkBox).HorizontalAlignment = HorizontalAlignment.Left;
-          Grid.SetRow((UIElement) checkBox, 1);
-          ((Grid)grid).Children.Add((UIElement)checkBox);
+          checkBox.Content = checkBoxText;
+          checkBox.Margin = new Thickness(8,5,8,5);
+          checkBox.VerticalAlignment = VerticalAlignment.Center;
+          checkBox.HorizontalAlignment = HorizontalAlignment.Left;
+          Grid.SetRow(checkBox, 1);
+          grid.Children.Add(checkBox);
         }
-        ((Grid)grid).Children.Add((UIElement) browser);
+        grid.Children.Add(browser);
         // The browser is added to the children last, after its row was set to 0 above.
         Content = grid;
       }
@@ -287,7 +287,7 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     {
       // The default argument is false, so clicking the button stores the id only if the checkbox
       // is checked.
-      NHJLPOIILIKDJIKIDAAMFKCBELDNDLJDIOAJ();
+      CloseSplash();
     }
 
     /// <summary>
@@ -299,9 +299,9 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     {
       // This also runs when the window is closed by other means, such as the frame's close button,
       // so a checked box is remembered however the window closes.
-      if (checkBox != null && ((CheckBox) checkBox).IsChecked == true)
+      if (checkBox != null && checkBox.IsChecked == true)
       {
-        AppHelper.Instance.AddRegistryMultiString( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428) , GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448) , (string) splashId);
+        AppHelper.Instance.AddRegistryMultiString( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428) , GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448) , splashId);
       }
     }
 
@@ -348,18 +348,18 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
     /// <summary>
     /// Closes the window gracefully
     /// </summary>
-    /// <param name="c">Is the window closing because OK has been clicked?</param>
-    public void NHJLPOIILIKDJIKIDAAMFKCBELDNDLJDIOAJ(bool c=false)
+    /// <param name="okClicked">Is the window closing because OK has been clicked?</param>
+    public void CloseSplash(bool okClicked=false)
     {
       // A true argument stores the id even when there is no checkbox or it is unchecked.
-      bool remember = c;
+      bool remember = okClicked;
       if (!remember && checkBox != null)
       {
-        remember = ((CheckBox) checkBox).IsChecked == true;
+        remember = checkBox.IsChecked == true;
       }
       if (remember)
       {
-        AppHelper.Instance.AddRegistryMultiString( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428) , GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448) , (string) splashId);
+        AppHelper.Instance.AddRegistryMultiString( GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18428) , GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(18448) , splashId);
       }
       // Focus goes back to the main window before closing, unless this window is itself the main
       // window.
@@ -383,12 +383,12 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
         // before the page is shown.
         if (e.Uri.Fragment == GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(19352))
         {
-          NHJLPOIILIKDJIKIDAAMFKCBELDNDLJDIOAJ(false);
+          CloseSplash(false);
         }
         else if (e.Uri.Fragment == GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(19368))
         {
           // This link always marks the page as seen, whether or not the checkbox is checked.
-          NHJLPOIILIKDJIKIDAAMFKCBELDNDLJDIOAJ(true);
+          CloseSplash(true);
         }
       }
     }

@@ -3,28 +3,27 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
+namespace SyreFen.Views
 {
     internal partial class KMIGBPLGJHAPFFOJNECCKPKDAFKMDJFCFDOH : Window
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public KMIGBPLGJHAPFFOJNECCKPKDAFKMDJFCFDOH(string c)
+        public KMIGBPLGJHAPFFOJNECCKPKDAFKMDJFCFDOH(string text)
         {
-            Match e = default(Match);
             // The runtime is started first, before the window sets itself up.
             InitializeRuntime();
-            this.AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)this);
+            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
             // IsEnabled always returns true, so the match always runs.
             if (IsEnabled())
             {
-                // Regex.Match throws ArgumentNullException when c is null, so a null input fails
+                // Regex.Match throws ArgumentNullException when text is null, so a null input fails
                 // here, before any number is read.
-                e = (Match)MatchPattern(c, GetString(18364));
-                if (IsSuccess(e))
+                Match match = (Match)MatchPattern(text, GetString(18364));
+                if (IsSuccess(match))
                 {
                     // If the pattern has no group 1, the indexer returns an unmatched group whose
                     // Value is empty, and int.Parse then throws FormatException.
-                    ParseNumber(GetValue(GetGroup(GetGroups(e), 1)));
+                    ParseNumber(GetValue(GetGroup(GetGroups(match), 1)));
                 }
             }
         }
@@ -36,49 +35,49 @@ namespace NBOEHNDLKNDFEJGIMDEBCCJLEHCOANAIDNNL
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetString(int c)
+        internal static object GetString(int id)
         {
-            return GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(c);
+            return GNLMOCJGBDCGBMDKABJLMLFNKDHCIPNFPHFN.KDCBGDCBCAPMLPPKAJEJHDAMKOBGHJMHFHOJ.IPKPDNAAIIMNGNAIJCBMICEIOHNCJBCNFEJN(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object MatchPattern(object c, object e)
+        internal static object MatchPattern(object input, object pattern)
         {
-            return Regex.Match((string)c, (string)e);
+            return Regex.Match((string)input, (string)pattern);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool IsSuccess(object c)
+        internal static bool IsSuccess(object group)
         {
             // A Match can be passed here because Match derives from Group.
-            return ((Group)c).Success;
+            return ((Group)group).Success;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetGroups(object c)
+        internal static object GetGroups(object match)
         {
-            return ((Match)c).Groups;
+            return ((Match)match).Groups;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetGroup(object c, int e)
+        internal static object GetGroup(object groups, int index)
         {
-            return ((GroupCollection)c)[e];
+            return ((GroupCollection)groups)[index];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetValue(object c)
+        internal static object GetValue(object capture)
         {
             // A Group can be passed here because Group derives from Capture.
-            return ((Capture)c).Value;
+            return ((Capture)capture).Value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int ParseNumber(object c)
+        internal static int ParseNumber(object text)
         {
             // Digits outside the Int32 range throw OverflowException, which leaves the
             // constructor.
-            return int.Parse((string)c);
+            return int.Parse((string)text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
