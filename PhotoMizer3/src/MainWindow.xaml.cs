@@ -273,8 +273,6 @@ namespace PhotoMizer3
 
         private void menuItemShowHelp_Click(object sender, RoutedEventArgs e)
         {
-            var culture = TranslationManager.Instance.CurrentLanguage;
-
             AppHelper.Instance.CallHelp(null, "Help");
         }
 

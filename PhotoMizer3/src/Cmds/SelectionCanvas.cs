@@ -33,7 +33,7 @@ namespace PhotoMizer3.Cmds
         public SelectionCanvas(SELECTION_TYPE type, Grid parent)
         {
             this.type = type;
-            shape = type == SELECTION_TYPE.RECT ? (Shape)new Rectangle() : new Ellipse();
+            shape = type == SELECTION_TYPE.RECT ? new Rectangle() : new Ellipse();
             shape.Stroke = Brushes.Red;
             shape.StrokeThickness = 1;
             shape.Visibility = Visibility.Collapsed;

@@ -539,8 +539,6 @@ namespace IP2ViewModel
                 // Save document
                 string fileName = dlg.FileName;
 
-                Uri file_uri = new Uri(fileName);
-
                 // This saves to an explicit file name through IP2AsyncImageSaver, rather than the
                 // batch processor the folder-based save commands use.
                 current_operation = new IP2AsyncImageSaver(this, CurrentImage, fileName);
@@ -1004,7 +1002,7 @@ namespace IP2ViewModel
             // so commands stay enabled and IsSingleProcessing is not set while it runs.
             if (images != null && images.Count > 0)
             {
-                IP2AsyncThumbnailExtractor aihr = new IP2AsyncThumbnailExtractor(this, images, false);
+                new IP2AsyncThumbnailExtractor(this, images, false);
             }
         }
 
@@ -1093,11 +1091,9 @@ namespace IP2ViewModel
 
                 return;
             }
-            IList<IP2ImageViewModel> iml = new List<IP2ImageViewModel>();
-            iml.Add(CurrentImage);
             // This saver is not assigned to current_operation, so it does not block other
             // commands.
-            IP2AsyncImageSaver iih = new IP2AsyncImageSaver(this, CurrentImage, path);
+            new IP2AsyncImageSaver(this, CurrentImage, path);
         }
 
         public void SaveImages(IList<IP2ImageViewModel> images, string path)

@@ -332,7 +332,6 @@ namespace PhotoMizer3.View
         /// </summary>
         private void button_SplitViewSlider_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            ConvertViewModel convertVM = (ConvertViewModel)this.DataContext;
             double dblXaxis = Math.Min(scrollSplitPreview.ExtentWidth, scrollSplitPreview.ViewportWidth);
             double dblXaxisOffset = (scrollSplitPreview.ViewportWidth - dblXaxis) / 2;
 
@@ -616,7 +615,6 @@ namespace PhotoMizer3.View
                     double dScale = (Math.Min(dScaleX, dScaleY));
 
                     double iCurrentPreviewWidth = 0;
-                    double iCurrentPreviewHeight = 0;
 
                     if (double.TryParse(convertVM.ImagesViewModel.CurrentImage.MetaWidth.ToString(), out iCurrentPreviewWidth))
                     {
@@ -668,12 +666,6 @@ namespace PhotoMizer3.View
                     double dScaleY = scrollSplitOriginal.ActualHeight / dImgHeight;
 
                     double dScale = (Math.Min(dScaleX, dScaleY));
-
-                    double dViewPortWidth = Math.Min(scrollSplitPreview.ExtentWidth,
-                        scrollSplitPreview.ViewportWidth);
-
-                    double dScaleXNext = dViewPortWidth / convertVM.ImagesViewModel.CurrentImage.Bitmap.Width;
-                    double dViewPortRatio = sliderScroll.Maximum / sliderScroll.Value;
 
                     sliderScroll.Minimum = Math.Min(dScale, 1.0);
                     sliderScroll.Maximum = dScale * 18;
@@ -775,7 +767,6 @@ namespace PhotoMizer3.View
 
                     Point realScreenPixel = cutRectangle.PointToScreen(new Point(0, 0));
                     Point realScreenPixelRightBottom = cutRectangle.PointToScreen(new Point(cutRectangle.ActualWidth, cutRectangle.ActualHeight));
-                    Point realScreenPixelSum = new Point(realScreenPixel.X + realScreenPixelRightBottom.X, realScreenPixel.Y + realScreenPixelRightBottom.Y);
                     Point renderPixel = previewImage.PointToScreen(new Point(0, 0));
                     Point renderPixelRightBottom = previewImage.PointToScreen
                         (new Point(previewImage.ActualWidth, previewImage.ActualHeight));
@@ -957,7 +948,7 @@ namespace PhotoMizer3.View
                 // both axes, which assumes the preview keeps the result's aspect ratio.
                 if ((imageWidth > 0 ? (int)imageWidth : int.Parse(convertVM.MainVM.ImagesViewModel.CurrentImage.MetaWidth.ToString())) != (int)totalWidth)
                 {
-                    double scaleRatio = (double)resulingImageWidth / totalWidth;
+                    double scaleRatio = resulingImageWidth / totalWidth;
                     orgX *= scaleRatio;
                     orgY *= scaleRatio;
                     orgWidth *= scaleRatio;
@@ -971,19 +962,19 @@ namespace PhotoMizer3.View
                 if (convertVM.MainVM.ConvertJobViewModel.RotateValue == 90)
                 {
                     double tmp = orgX;
-                    orgX = (double)resulingImageHeight - orgY;
+                    orgX = resulingImageHeight - orgY;
                     orgY = tmp;
                 }
                 else if (convertVM.MainVM.ConvertJobViewModel.RotateValue == 180)
                 {
-                    orgX = (double)resulingImageWidth - orgX;
-                    orgY = (double)resulingImageHeight - orgY;
+                    orgX = resulingImageWidth - orgX;
+                    orgY = resulingImageHeight - orgY;
                 }
                 else if (convertVM.MainVM.ConvertJobViewModel.RotateValue == 270)
                 {
                     double tmp = orgX;
                     orgX = orgY;
-                    orgY = (double)resulingImageWidth - tmp;
+                    orgY = resulingImageWidth - tmp;
                 }
                 // A quarter turn swaps the selection's extent as well as its position.
                 if ((convertVM.MainVM.ConvertJobViewModel.RotateValue == 270) ||
@@ -998,8 +989,8 @@ namespace PhotoMizer3.View
             //Add Cut offset
             if (convertVM.MainVM.ConvertJobViewModel.CutIsEnabled)
             {
-                orgX += (double)convertVM.MainVM.ConvertJobViewModel.CutX;
-                orgY += (double)convertVM.MainVM.ConvertJobViewModel.CutY;
+                orgX += convertVM.MainVM.ConvertJobViewModel.CutX;
+                orgY += convertVM.MainVM.ConvertJobViewModel.CutY;
             }
         }
 

@@ -185,7 +185,7 @@ namespace PhotoMizer3.ViewModel
             resize.Enabled = this.MainVM.ModulesViewModel.IsResizeEnabled;
             resize.Type = this.MainVM.SelectedResizeType;
             resize.Interpolation = this.MainVM.InterpolationIsEnabled;
-            resize.InterpolationType = (int)this.MainVM.ConvertJobViewModel.ResizeInterpolation;
+            resize.InterpolationType = this.MainVM.ConvertJobViewModel.ResizeInterpolation;
             resize.KeepProportions = this.MainVM.IsResizeWithEnabled;
             // double.Parse uses the current culture and throws on empty or non-numeric text, which
             // aborts the whole save.

@@ -129,7 +129,7 @@ namespace PhotoMizer3.ViewModel
                     PhotoMizer3.Properties.Settings.Default.SettingsQualityJXR = value;
                 // The images view model takes quality as a ratio, e.g. 85 becomes 0.85. This runs
                 // for every format, although only JPG and JXR persist the value.
-                MainVM.ImagesViewModel.CompressionRatio = (float)((float)value / 100.0);
+                MainVM.ImagesViewModel.CompressionRatio = (float)(value / 100.0);
                 OnPropertyChanged("SelectedQuality");
             }
         }
@@ -179,7 +179,7 @@ namespace PhotoMizer3.ViewModel
                 // ratio follows the new format's quality; IsJpegFormatSelected and SelectedQuality
                 // are raised because both depend on it.
                 Properties.Settings.Default.SettingsOutputFormat = value;
-                MainVM.ImagesViewModel.CompressionRatio = (float)((float)SelectedQuality / 100.0);
+                MainVM.ImagesViewModel.CompressionRatio = (float)(SelectedQuality / 100.0);
                 OnPropertyChanged("SelectedOutputFormatIndex");
                 OnPropertyChanged("IsJpegFormatSelected");
                 OnPropertyChanged("SelectedQuality");
@@ -541,7 +541,7 @@ namespace PhotoMizer3.ViewModel
             appStartDate = DateTime.Now;
 
             MainVM.ImagesViewModel.LoadThumbnails = LoadThumbnails;
-            MainVM.ImagesViewModel.CompressionRatio = (float)((float)SelectedQuality / 100.0);
+            MainVM.ImagesViewModel.CompressionRatio = (float)(SelectedQuality / 100.0);
             // Assigning the stored index to itself runs the setter, which pushes the save filter
             // and target format into the images view model.
             SelectedOutputFormatIndex = SelectedOutputFormatIndex;
